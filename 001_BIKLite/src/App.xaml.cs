@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BIKLite
 {
-    [XamlFilePath("App.xaml")]
     public partial class App : Application
 	{
         public App()
