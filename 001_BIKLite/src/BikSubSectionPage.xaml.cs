@@ -24,9 +24,9 @@ namespace BIKLite
 	//
 	//		public BikSubSection SubSection { get; set; } the bik specific hierchical information
 	//		private int lastComplianceResult
-	//				0 = Not Compliant
+	//				0 = Compliant
 	//				1 = Caution
-	//				2 = Compiant
+	//				2 = Not Compliant
 	//
 	// Algorithm:
 	//
@@ -36,8 +36,8 @@ namespace BIKLite
 	//			b. await the CheckCompliance method of the alert view
 	//					Does not block the UI thread
 	//			c. lastComplianceResult is stored
-	//			d. Depending on the result, the work item page is pushed
-	//				or the alert view is hidden and the list is enabled again
+	//			d. On 0 the alert view is hidden, the list is enabled again and the
+	//				work item page is pushed; otherwise the alert view waits for its OK
 
 	public partial class BikSubSectionPage : ContentPage
 	{
@@ -59,15 +59,12 @@ namespace BIKLite
 			//2. Wait until is completes
 			lastComplianceResult = await alertView.CheckCompliance (workItem.FullKey, workItem.title);
 
-			// Only 0 keeps the user on the list; any nonzero result (1, 2 or an out-of-range
-			// value) navigates, and on that path the alert stays visible and the list stays
-			// disabled.
+			// Only 0 navigates at once; any nonzero result leaves the alert up for the user,
+			// and its OK decides.
 			if (lastComplianceResult == 0) {
-				// If the user is Not Compliant, just ignore them and unblock the UI
+				// User is Compliant. Unblock the UI and allow them to view the content.
 				alertView.IsVisible = false;
 				lv.IsEnabled = true;
-			} else {
-				// User is either Caution of Compliant. Allow them to view the content.
 				if (lv.SelectedItem != null) {
 					// The selection is read again after the await, because it can change or clear
 					// while the check runs; a null selection skips navigation.
@@ -77,14 +74,14 @@ namespace BIKLite
 		}
 
 		/// <summary>
-		/// Handles the alert's OK. Only a stored result of 2 or more navigates; every path hides
+		/// Handles the alert's OK. Only a stored result below 2 navigates; every path hides
 		/// the alert and re-enables the list before any push.
 		/// </summary>
 		async void OnAlertOKEvent (object sender, EventArgs e)
 		{
 			//recheck that this method should actually fire. Only if the user has made a selection.
-			if (lastComplianceResult >= 2) {
-				// User is Compliant. Allow them to view the content.
+			if (lastComplianceResult < 2) {
+				// User is Compliant or Caution. Allow them to view the content.
 				alertView.IsVisible = false;
 				lv.IsEnabled = true;
 				if (lv.SelectedItem != null) {
