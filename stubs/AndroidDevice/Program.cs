@@ -5,6 +5,7 @@
 //   back          goes back a page
 //   quit          ends (so does the end of input)
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -70,7 +71,7 @@ class Program
 	}
 
 	// The element and those below it, leaving out hidden ones and all that they hold.
-	static System.Collections.Generic.IEnumerable<Element> Visible(Element element)
+	static IEnumerable<Element> Visible(Element element)
 	{
 		if (element is VisualElement visual && !visual.IsVisible)
 			yield break;
