@@ -50,7 +50,7 @@ class Program
 		Console.WriteLine("== " + page.Title + " ==");
 		foreach (Element element in Visible(page)) {
 			if (element is Label label)
-				Console.WriteLine(label.FormattedText?.ToString() ?? label.Text);
+				Console.WriteLine(TextOf(label));
 			else if (element is Button button)
 				Console.WriteLine("[ " + button.Text + " ]");
 			else if (element is ActivityIndicator indicator && indicator.IsRunning)
@@ -61,7 +61,7 @@ class Program
 					var cell = (ViewCell)list.ItemTemplate.CreateContent();
 					cell.BindingContext = item;
 					foreach (Label rowLabel in Visible(cell.View).OfType<Label>())
-						Console.WriteLine(row + ". " + (rowLabel.FormattedText?.ToString() ?? rowLabel.Text));
+						Console.WriteLine(row + ". " + TextOf(rowLabel));
 					row++;
 				}
 			} else if (element is VisualElement visual && Platform.GetRenderer(visual)?.View is Android.Views.View view)
@@ -69,6 +69,8 @@ class Program
 		}
 		Console.Write("> ");
 	}
+
+	static string TextOf(Label label) => label.FormattedText?.ToString() ?? label.Text;
 
 	// The element and those below it, leaving out hidden ones and all that they hold.
 	static IEnumerable<Element> Visible(Element element)
