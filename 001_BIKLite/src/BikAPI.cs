@@ -66,8 +66,8 @@ namespace BIKLite
 		public FormattedString FormattedFullTitle {
 			get {
 				FormattedString fs = new FormattedString ();
-				// Titles longer than this are cut at the last space within the first 51 characters
-				// and end with "...".
+				// Titles longer than this are cut at the last space within the first 51 characters,
+				// or after 50 characters when there is none, and end with "...".
 				int maxTitleLength = 50;
 				string shortTitle;
 
@@ -81,9 +81,9 @@ namespace BIKLite
 				if (title != null) {
 					// trim long title
 					if (title.Length > maxTitleLength) {
-						// Throws if a long title has no space within that range, since Substring
-						// then gets a negative length.
 						int lastSpaceIndex = title.LastIndexOf (" ", maxTitleLength, StringComparison.Ordinal);
+						if (lastSpaceIndex < 0)
+							lastSpaceIndex = maxTitleLength;
 						int lastHypenIndex = title.LastIndexOf ("-", maxTitleLength, StringComparison.Ordinal);
 						int lastColonIndex = title.LastIndexOf (",", maxTitleLength, StringComparison.Ordinal);
 

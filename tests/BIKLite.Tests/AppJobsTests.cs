@@ -111,9 +111,13 @@ namespace BIKLite.Tests
 		{
 			App app = Launch();
 			Tap(app, 1);
-			Tap(app, 0);
+			Page subsection = Tap(app, 0);
 
 			var page = (BIKWorkItemPage)Tap(app, 0);
+
+			Assert.Equal(4, page.Navigation.NavigationStack.Count);
+			Assert.False(Alert(subsection).IsVisible);
+			Assert.True(List(subsection).IsEnabled);
 
 			double euroVat = 1.4228718106328364 * 1.21;
 			double total = 0.5 * 2.98 * euroVat + 3.38 * euroVat * 1.0256880733944953 * 1.12 + 0.03 * 1.49 * euroVat;
