@@ -20,8 +20,7 @@ namespace BIKLite
 				// Create an instance of StreamReader to read from a file.
 				using (sr = new StreamReader (fileStream)) {
 					XmlSerializer serializer = new XmlSerializer(typeof(BikCatalog));
-					object o=serializer.Deserialize(sr);
-					return (BikCatalog)o;
+					return (BikCatalog)serializer.Deserialize(sr);
 				}
 			} catch (Exception e) {
 				DumpException (e);

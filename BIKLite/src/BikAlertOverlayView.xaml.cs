@@ -81,8 +81,7 @@ namespace BIKLite
         {
             // check if we have sufficient rights to use item
             showProgress("Pārbaudu datus", itemKey + "...");
-            var task = BIKCloudManager.DefaultManager.getVersionAction();
-            int action = await task;
+            int action = await BIKCloudManager.DefaultManager.getVersionAction();
 
             // Both 0 and 1 permit use, so usage is logged only for these, before any update
             // warning is shown.

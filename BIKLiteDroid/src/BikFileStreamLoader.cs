@@ -23,8 +23,7 @@ namespace BIKLite.Droid
         {
             var context = global::Android.App.Application.Context;
             var assets = context.Assets;
-            var stream = assets.Open(filename);
-            return stream;
+            return assets.Open(filename);
         }
     }
 }
