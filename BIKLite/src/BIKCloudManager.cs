@@ -97,7 +97,7 @@ namespace BIKLite
 				// The row Id is matched directly against the version string, so a single row per
 				// version is expected.
 				IEnumerable<BIKLiteVersionAction> matchingActions = await versionActionTable.Where (
-					                                   BIKLiteVersionAction => BIKLiteVersionAction.Id == currentAppVersion).ToEnumerableAsync();
+					                                   versionAction => versionAction.Id == currentAppVersion).ToEnumerableAsync();
 
 				//  So me that should result in a collection that has a matching element (or not - at which point
 				//	the default value is returned).

@@ -85,11 +85,11 @@ namespace BIKLite
 						if (lastSpaceIndex < 0)
 							lastSpaceIndex = maxTitleLength;
 						int lastHypenIndex = title.LastIndexOf ("-", maxTitleLength, StringComparison.Ordinal);
-						int lastColonIndex = title.LastIndexOf (",", maxTitleLength, StringComparison.Ordinal);
+						int lastCommaIndex = title.LastIndexOf (",", maxTitleLength, StringComparison.Ordinal);
 
 						// Drops a hyphen or comma just before the cut space, e.g. "walls, floors"
 						// cut at the space becomes "walls...".
-						if (lastHypenIndex == lastSpaceIndex - 1 || lastColonIndex == lastSpaceIndex - 1) {
+						if (lastHypenIndex == lastSpaceIndex - 1 || lastCommaIndex == lastSpaceIndex - 1) {
 							shortTitle = title.Substring (0, lastSpaceIndex - 1) + "...";
 						} else {
 							shortTitle = title.Substring (0, lastSpaceIndex) + "...";
